@@ -4,6 +4,9 @@ using System.ServiceModel;
 using KGnTipccBD;
 using Xunit;
 
+// Mono's configuration reader is not safe when two classes create their hosts at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace KGnTipccBD.Tests
 {
     /// <summary>
