@@ -31,7 +31,7 @@ namespace AppServer
 
         public int ProgramLogin(Object[] pDataIN, out Object[] pDataOUT, out string pStError)
         {
-            if (pDataIN == null || pDataIN.Length < 2 || String.IsNullOrEmpty(pDataIN[0] as string) || String.IsNullOrEmpty(pDataIN[1] as string))
+            if (pDataIN.Length < 2 || String.IsNullOrEmpty(pDataIN[0] as string) || String.IsNullOrEmpty(pDataIN[1] as string))
             {
                 pDataOUT = new Object[0];
                 pStError = "Usuario o clave vacios";
@@ -113,7 +113,7 @@ namespace AppServer
             lock (datos)
                 if (!datos.TryGetValue(ProviderName, out guardado))
                     throw new FaultException("Proveedor desconocido: " + ProviderName);
-            Object[] filas = guardado as Object[] ?? new Object[] { guardado };
+            Object[] filas = (Object[])guardado;
             if (Count != -1 && Count < filas.Length)
                 Array.Resize(ref filas, Count);
             RecsOut = filas.Length;
