@@ -67,11 +67,12 @@ namespace KGnTipccBD
                 return (resp == null ? DBNull.Value : resp);
             }
             //   http://msdn.microsoft.com/es-es/library/system.timeoutexception%28v=vs.100%29.aspx#Y0
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may have applied the delta already, so it is not sent again: the
+                // session is reopened and the timeout reported.
                 InicializaServer();
-                Object resp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (resp == null ? DBNull.Value : resp);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -296,18 +297,17 @@ namespace KGnTipccBD
             }
             catch (CommunicationException ex)
             {
-                // A transport failure returns 0 with the message in p_txtError instead of
-                // throwing. InicializaServer only raises on 1, so a reconnect whose login cannot
-                // reach the server goes ahead to the retry.
+                // A transport failure returns the failure code 1 with the message in p_txtError
+                // instead of throwing, so InicializaServer raises it and does not retry.
                 p_data_out = (Object)0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = (Object)0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -489,7 +489,7 @@ namespace KGnTipccBD
             int resp;
             try
             {
-                // The cast is done again on the retry paths because pDataINT is not yet assigned
+                // The cast is done again on the retry path because pDataINT is not yet assigned
                 // if the first cast threw.
                 pDataINT = (Object[])pDataIN;
                 resp = com.EjecutarSQL(pDataINT, out pDataOUTT, out pStError);
@@ -508,13 +508,12 @@ namespace KGnTipccBD
                 pDataOUT = (Object)pDataOUTT;
                 return resp;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may have run the statement already, so it is not sent again: the
+                // session is reopened and the timeout reported.
                 InicializaServer();
-                pDataINT = (Object[])pDataIN;
-                resp = com.EjecutarSQL(pDataINT, out pDataOUTT, out pStError);
-                pDataOUT = (Object)pDataOUTT;
-                return resp;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -1,6 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using KGnTipccBD;
 using Xunit;
 
@@ -17,11 +20,13 @@ namespace KGnTipccBD.Tests
         protected string direccion;
         protected ServiceHost host;
         protected KGnTipcc kgn;
+        protected CorteAntesDeResponder corte = new CorteAntesDeResponder();
 
         protected ConServidor(int puerto)
         {
             direccion = "localhost:" + puerto;
             host = AppServer.Program.CrearHost("net.tcp://" + direccion + "/KGnTipcc");
+            host.Description.Endpoints[0].Behaviors.Add(corte);
             host.Open();
             kgn = Conectar();
             Object datos;
@@ -41,6 +46,48 @@ namespace KGnTipccBD.Tests
         {
             kgn.Dispose();
             host.Abort();
+        }
+    }
+
+    /// <summary>
+    /// Counts the requests of one operation and, for the first, drops the connection after the
+    /// server has run it and before it replies: the client sees what a timeout shows it.
+    /// </summary>
+    public class CorteAntesDeResponder : IDispatchMessageInspector, IEndpointBehavior
+    {
+        public string operacion;
+        public int recibidas;
+        private IContextChannel cortar;
+
+        public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
+        {
+            if (operacion != null && request.Headers.Action.EndsWith("/" + operacion) && ++recibidas == 1)
+                cortar = OperationContext.Current.Channel;
+            return null;
+        }
+
+        public void BeforeSendReply(ref Message reply, object correlationState)
+        {
+            if (cortar != null)
+                cortar.Abort();
+            cortar = null;
+        }
+
+        public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+        {
+            endpointDispatcher.DispatchRuntime.MessageInspectors.Add(this);
+        }
+
+        public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters)
+        {
+        }
+
+        public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime)
+        {
+        }
+
+        public void Validate(ServiceEndpoint endpoint)
+        {
         }
     }
 
@@ -163,10 +210,29 @@ namespace KGnTipccBD.Tests
             int errores, registros;
             kgn.AS_ApplyUpdates("Reconexion", new Object[] { 1 }, 0, out errores, ref ownerData);
             ReiniciarServidor();
+            // Mono reports the dropped session as a timeout: the statement is not sent again, and
+            // the caller's next one goes out on the reopened session.
+            Assert.Throws<COMException>(() => kgn.EjecutarSQL(new Object[] { "select 1" }, out salida, out error));
             Assert.Equal(0, kgn.EjecutarSQL(new Object[] { "select 1" }, out salida, out error));
             ReiniciarServidor();
             kgn.AS_GetRecords("Reconexion", -1, out registros, 0, "", ref parametros, ref ownerData);
             Assert.Equal(1, registros);
+        }
+
+        [Fact]
+        public void CambiosSinRespuestaNoSeReenvian()
+        {
+            Object ownerData = null;
+            Object salida;
+            string error;
+            int errores;
+            corte.operacion = "EjecutarSQL";
+            Assert.EndsWith("ingrese nuevamente", Assert.Throws<COMException>(() => kgn.EjecutarSQL(new Object[] { "insert" }, out salida, out error)).Message);
+            Assert.Equal(1, corte.recibidas);
+            corte.operacion = "AS_ApplyUpdates";
+            corte.recibidas = 0;
+            Assert.EndsWith("ingrese nuevamente", Assert.Throws<COMException>(() => kgn.AS_ApplyUpdates("Reconexion", new Object[] { 1 }, 0, out errores, ref ownerData)).Message);
+            Assert.Equal(1, corte.recibidas);
         }
 
         [Fact]
