@@ -21,8 +21,8 @@ namespace KGnTipccBD
         private Object g_data_in;
         private Object g_data_out;
         private String g_Txterror;
-        private String g_valueA;
-        private String g_valueB;
+        private String g_Servidor;
+        private String g_Servicio;
 
         public KGnTipcc()
         {
@@ -37,7 +37,7 @@ namespace KGnTipccBD
         {
             // Set_Appserver overwrites com, so the retrying caller's next call goes out on the new
             // channel.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Servicio);
             // ProgramLogin stores g_data_in again here, so the replayed login input stays the
             // same.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == (int)1)
@@ -525,11 +525,11 @@ namespace KGnTipccBD
         /// Must be called before any other member, because com stays null until then. The arguments
         /// are kept for later reconnects.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            KactusDiscovery.ServiceWrapper<ServiceReference.IKGnTipccWCF> _ServiceWrapper = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnTipccWCF>(valueA, valueB);
+            g_Servidor = pStServidor;
+            g_Servicio = pStServicio;
+            KactusDiscovery.ServiceWrapper<ServiceReference.IKGnTipccWCF> _ServiceWrapper = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnTipccWCF>(pStServidor, pStServicio);
             com = _ServiceWrapper.Channel;
         }
         

@@ -7,16 +7,16 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens session channels of the contract T to the service valueB on the server valueA
-    /// (host:port) over net.tcp.
+    /// Opens session channels of the contract T to the service pStServicio on the server
+    /// pStServidor (host:port) over net.tcp.
     /// </summary>
     public class ServiceWrapper<T>
     {
         private ChannelFactory<T> factory;
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string pStServidor, string pStServicio)
         {
-            factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + pStServidor + "/" + pStServicio));
             KnownTypesOperationBehavior.Aplicar(factory.Endpoint.Contract);
         }
 
