@@ -40,7 +40,7 @@ namespace KGnTipccBD
             Set_Appserver(g_Servidor, g_Servicio);
             // ProgramLogin stores g_data_in again here, so the replayed login input stays the
             // same.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == (int)1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
 
@@ -154,7 +154,7 @@ namespace KGnTipccBD
 
             try
             {
-                return com.AS_DataRequest(ProviderName, pVarParams); ;
+                return com.AS_DataRequest(ProviderName, pVarParams);
             }
             catch (FaultException ex)
             {
@@ -288,7 +288,7 @@ namespace KGnTipccBD
                 Object[] pDataIN = (Object[])p_data_in;
                 Object[] pDataOUT;
                 int resp = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
-                p_data_out = (Object)pDataOUT;
+                p_data_out = pDataOUT;
                 return resp;
             }
             catch (FaultException ex)
@@ -299,13 +299,13 @@ namespace KGnTipccBD
             {
                 // A transport failure returns the failure code 1 with the message in p_txtError
                 // instead of throwing, so InicializaServer raises it and does not retry.
-                p_data_out = (Object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 1;
             }
             catch (TimeoutException ex)
             {
-                p_data_out = (Object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 1;
             }
@@ -334,7 +334,7 @@ namespace KGnTipccBD
             {
                 Object[] pDataOUTT;
                 int resp = com.Generic(pDataINT, out pDataOUTT);
-                pDataOUT = (Object)pDataOUTT;
+                pDataOUT = pDataOUTT;
                 return resp;
             }
             catch (FaultException ex)
@@ -411,7 +411,7 @@ namespace KGnTipccBD
                 Object[] pArrProgramaT = (Object[])pArrPrograma;
                 Object[] pDataOUTT;
                 com.BuscarPathProgramaArreglo(pArrProgramaT, pStParams, pStTipUsua, pStCodUsua, out pDataOUTT);
-                pDataOUT = (Object)pDataOUTT;
+                pDataOUT = pDataOUTT;
             }
             catch (FaultException ex)
             {
@@ -436,8 +436,7 @@ namespace KGnTipccBD
             try
             {
                 Object[] pDataINT = (Object[])pDataIN;
-                int resp = com.GenerarRMT(pDataINT);
-                return resp;
+                return com.GenerarRMT(pDataINT);
             }
             catch (FaultException ex)
             {
@@ -493,7 +492,7 @@ namespace KGnTipccBD
                 // if the first cast threw.
                 pDataINT = (Object[])pDataIN;
                 resp = com.EjecutarSQL(pDataINT, out pDataOUTT, out pStError);
-                pDataOUT = (Object)pDataOUTT;
+                pDataOUT = pDataOUTT;
                 return resp;
             }
             catch (FaultException ex)
@@ -505,7 +504,7 @@ namespace KGnTipccBD
                 InicializaServer();
                 pDataINT = (Object[])pDataIN;
                 resp = com.EjecutarSQL(pDataINT, out pDataOUTT, out pStError);
-                pDataOUT = (Object)pDataOUTT;
+                pDataOUT = pDataOUTT;
                 return resp;
             }
             catch (TimeoutException ex)
@@ -529,8 +528,7 @@ namespace KGnTipccBD
         {
             g_Servidor = pStServidor;
             g_Servicio = pStServicio;
-            KactusDiscovery.ServiceWrapper<ServiceReference.IKGnTipccWCF> _ServiceWrapper = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnTipccWCF>(pStServidor, pStServicio);
-            com = _ServiceWrapper.Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnTipccWCF>(pStServidor, pStServicio).Channel;
         }
         
         #region Logica de session caida wcf 
